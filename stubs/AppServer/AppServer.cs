@@ -39,8 +39,9 @@ namespace AppServer
             if (user == null) throw new FaultException("The session has not logged in");
         }
 
-        static int Echo(object[] pDataIn, out object[] pDataOut, out string pStError)
+        int Echo(object[] pDataIn, out object[] pDataOut, out string pStError)
         {
+            CheckLogin();
             pDataOut = pDataIn;
             pStError = "";
             return pDataIn.Length;
@@ -113,7 +114,6 @@ namespace AppServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            CheckLogin();
             string error;
             return Echo(pDataIN, out pDataOUT, out error);
         }
@@ -150,25 +150,21 @@ namespace AppServer
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            CheckLogin();
             return Echo(pDataIN, out pDataOUT, out pStError);
         }
 
         public int Procesar(object[] pDataIn, out object[] pDataOut, out string pStError)
         {
-            CheckLogin();
             return Echo(pDataIn, out pDataOut, out pStError);
         }
 
         public int ProcesarAjuste(object[] pDataIn, out object[] pDataOut, out string pStError)
         {
-            CheckLogin();
             return Echo(pDataIn, out pDataOut, out pStError);
         }
 
         public int Progreso(object[] pDataIn, out object[] pDataOut, out string pStError)
         {
-            CheckLogin();
             return Echo(pDataIn, out pDataOut, out pStError);
         }
     }
