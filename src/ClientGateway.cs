@@ -84,8 +84,9 @@ namespace ClientGateway
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel without closing the previous one. Dispose only ever
-            // sees the latest channel.
+            // Each call replaces the channel. The previous one is aborted, not closed, as it may
+            // already be broken; Dispose only ever sees the latest channel.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
 
