@@ -107,18 +107,18 @@ namespace ClientGateway
                 if (obj == null) return DBNull.Value;
                 return obj;
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException PException)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (obj == null) return DBNull.Value;
                 return obj;
             }
-            catch (TimeoutException Timeoutexp)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -155,9 +155,9 @@ namespace ClientGateway
                 Params = "";
                 return obj;
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
             catch (CommunicationException)
             {
@@ -166,7 +166,7 @@ namespace ClientGateway
                 Params = "";
                 return obj;
             }
-            catch (TimeoutException Timeoutexp)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Opara, ref OwnerData);
@@ -196,9 +196,9 @@ namespace ClientGateway
             {
                 return com.AS_DataRequest(ProviderName, Parametros);
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
             catch (CommunicationException)
             {
@@ -221,9 +221,9 @@ namespace ClientGateway
             {
                 return com.AS_GetProviderNames();
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
             catch (CommunicationException)
             {
@@ -246,9 +246,9 @@ namespace ClientGateway
             {
                 return com.AS_GetParams(ProviderName, ref OwnerData);
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
             catch (CommunicationException)
             {
@@ -271,9 +271,9 @@ namespace ClientGateway
             {
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
             catch (CommunicationException)
             {
@@ -300,13 +300,13 @@ namespace ClientGateway
             {
                 com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException PException)
+            catch (CommunicationException Communicationexp)
             {
-                throw new COMException(PException.Message);
+                throw new COMException(Communicationexp.Message);
             }
             catch (TimeoutException Timeoutexp)
             {
@@ -334,14 +334,14 @@ namespace ClientGateway
                 p_data_out = pDataOUT2;
                 return result;
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException Pexception)
+            catch (CommunicationException Communicationexp)
             {
                 p_data_out = 0;
-                p_txtError = Pexception.Message;
+                p_txtError = Communicationexp.Message;
                 return 0;
             }
             catch (TimeoutException Timeoutexp)
@@ -376,13 +376,13 @@ namespace ClientGateway
                 pDataOUT = pDataOUT2;
                 return result;
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException Pexception)
+            catch (CommunicationException Communicationexp)
             {
-                throw new COMException(Pexception.GetType().FullName + Message);
+                throw new COMException(Communicationexp.GetType().FullName + Message);
             }
             catch (TimeoutException Timeoutexp)
             {
@@ -400,13 +400,13 @@ namespace ClientGateway
             {
                 return com.BuscarFechaServidor();
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException PException)
+            catch (CommunicationException Communicationexp)
             {
-                throw new COMException(PException.GetType().FullName + "  " + Message);
+                throw new COMException(Communicationexp.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException Timeoutexp)
             {
@@ -424,13 +424,13 @@ namespace ClientGateway
             {
                 com.ActualizarSalidas(pStCodProg);
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException PException)
+            catch (CommunicationException Communicationexp)
             {
-                throw new COMException(PException.GetType().FullName + "  " + Message);
+                throw new COMException(Communicationexp.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException Timeoutexp)
             {
@@ -451,13 +451,13 @@ namespace ClientGateway
                 com.BuscarPathProgramaArreglo(ArrParametros, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
                 pDataOUT = pDataOUT2;
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException Pexception)
+            catch (CommunicationException Communicationexp)
             {
-                throw new COMException(Pexception.GetType().FullName + "  " + Message);
+                throw new COMException(Communicationexp.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException Timeoutexp)
             {
@@ -477,13 +477,13 @@ namespace ClientGateway
                 var result = com.GenerarRMT(ArrParametros);
                 return result;
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException Pexception)
+            catch (CommunicationException Communicationexp)
             {
-                throw new COMException(Pexception.GetType().FullName + "  " + Message);
+                throw new COMException(Communicationexp.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException Timeoutexp)
             {
@@ -502,13 +502,13 @@ namespace ClientGateway
                 object[] parametros = (object[])pDataIN;
                 com.AsignaEmpresa(parametros);
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException Pexception)
+            catch (CommunicationException Communicationexp)
             {
-                throw new COMException(Pexception.GetType().FullName + "  " + Message);
+                throw new COMException(Communicationexp.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException Timeoutexp)
             {
@@ -530,11 +530,11 @@ namespace ClientGateway
                 pDataOUT = pDataOUT2;
                 return result;
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException Pexception)
+            catch (CommunicationException)
             {
                 // The retry casts and sends the same input again after the login, so the statement
                 // can run twice if the first attempt had reached the server before the connection
@@ -546,7 +546,7 @@ namespace ClientGateway
                 pDataOUT = pDataOUT2;
                 return result;
             }
-            catch (TimeoutException Timeoutexp)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] ArrParametros = (object[])pDataIN;
@@ -571,14 +571,14 @@ namespace ClientGateway
                 pDataOut = pDataOUT2;
                 return result;
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException Pexception)
+            catch (CommunicationException Communicationexp)
             {
                 pDataOut = 0;
-                pStError = Pexception.Message;
+                pStError = Communicationexp.Message;
                 return 0;
             }
             catch (TimeoutException Timeoutexp)
@@ -603,13 +603,13 @@ namespace ClientGateway
                 pDataOut = pDataOUT2;
                 return result;
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException PException)
+            catch (CommunicationException Communicationexp)
             {
-                throw new COMException(PException.GetType().FullName + "  " + Message);
+                throw new COMException(Communicationexp.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException Timeoutexp)
             {
@@ -631,11 +631,11 @@ namespace ClientGateway
                 pDataOut = pDataOUT2;
                 return result;
             }
-            catch (FaultException MaltException)
+            catch (FaultException Faultexp)
             {
-                throw new COMException(MaltException.Message);
+                throw new COMException(Faultexp.Message);
             }
-            catch (CommunicationException PException)
+            catch (CommunicationException)
             {
                 // Progreso is retried once after logging in again, in the same way as EjecutarSQL.
                 InicializaServer();
@@ -645,7 +645,7 @@ namespace ClientGateway
                 pDataOut = pDataOUT2;
                 return result;
             }
-            catch (TimeoutException Timeoutexp)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] ArrParametros = (object[])pDataIn;
