@@ -141,7 +141,7 @@ namespace ClientGateway
             if (CommandText == null) CommandText = "";
             if (Params is DBNull) Params = "";
             object[] Opara;
-            if (Params is object[] && !(Params is DBNull)) Opara = (object[])Params;
+            if (Params is object[]) Opara = (object[])Params;
             else
             {
                 Opara = new object[1];
@@ -474,8 +474,7 @@ namespace ClientGateway
             try
             {
                 object[] ArrParametros = (object[])pDataIN;
-                var result = com.GenerarRMT(ArrParametros);
-                return result;
+                return com.GenerarRMT(ArrParametros);
             }
             catch (FaultException Faultexp)
             {
