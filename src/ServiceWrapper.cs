@@ -3,17 +3,17 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens the channel to the application server from the endpoint arguments of Set_Appserver:
-    /// valueA is the host and valueB the port. The contract requires a session, which net.tcp gives.
+    /// Opens the channel to the application server at the host and port given to Set_Appserver.
+    /// The contract requires a session, which net.tcp gives.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmGnrolWCF"));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/KNmGnrolWCF"));
             Channel = factory.CreateChannel();
         }
     }
